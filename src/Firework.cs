@@ -130,7 +130,7 @@ public class Firework : GameElement {
 
         // While teleporting the speed is forced to zero, and UpdatePosition is skipped in
         // GeneralUpdate, so the rocket neither drifts nor gets snapped back.
-        if(m_teleportState != TeleportStates.NoTeleport) {
+        if(m_teleportState != TeleportStates.Idle) {
             m_speed = 0f;
         }
     }
@@ -263,7 +263,7 @@ public class Firework : GameElement {
     }
 
     private void UpdateScale() {
-        if(m_teleportState == TeleportStates.NoTeleport) {
+        if(m_teleportState == TeleportStates.Idle) {
             float percentage = m_accumulatedExplodeTime / timeToExplode;
             // Shrinks up to half size as the charge fills: half charged gives percentage 0.25 and
             // scale 0.75 of the initial scale.
@@ -345,7 +345,7 @@ public class Firework : GameElement {
 
     private void GeneralUpdate() {
         UpdateDecreaseSpeeds();
-        if(m_teleportState == TeleportStates.NoTeleport) {
+        if(m_teleportState == TeleportStates.Idle) {
             UpdatePosition();
         }
         UpdateColor();
