@@ -126,6 +126,7 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps time and stops by itself after its duration; no particles are drawn.</summary>
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         [SerializeField] float m_duration = 5f;
