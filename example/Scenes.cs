@@ -159,8 +159,8 @@ public class Scenes
                 break;
             case 4:
                 var laser = Element<Laser>("Laser", 0, 9, 0, new Vector2(6, 0.3f));
-                laser.timeInactive = 3f;
-                laser.timeActive = 3f;
+                laser.timeInactive = 2f;
+                laser.timeActive = 1.5f;
                 Element<Laser>("FloorLaser", 0, 0, 0, new Vector2(6, 0.3f)).m_laserState = Laser.LaserStates.Infinte;
                 break;
             case 5:
