@@ -37,7 +37,7 @@ public class Host
         m_output.WriteLine(Status());
     }
 
-    /// <summary>hold S, wait S, touch X Y S, back, click NAME, background, foreground.</summary>
+    /// <summary>hold S, wait S, touch X Y S, back (a frame down, a frame up), click NAME, background, foreground.</summary>
     public void Command(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -63,6 +63,7 @@ public class Host
                 Engine.SetKey(KeyCode.Escape, true);
                 Step();
                 Engine.SetKey(KeyCode.Escape, false);
+                Step();
                 break;
             case "click":
                 Click(words[1]);

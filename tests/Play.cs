@@ -91,7 +91,7 @@ public sealed class Play : IDisposable
         Until(() =>
         {
             Firework firework = Firework;
-            Engine.SetKey(KeyCode.Space, firework == null || firework.transform.position.y + 0.3f * firework.rigidbody2D.velocity.y < height);
+            Engine.SetKey(KeyCode.Space, firework == null || firework.transform.position.y + 0.3f * firework.GetComponent<Rigidbody2D>().velocity.y < height);
             return condition();
         }, seconds);
         Engine.SetKey(KeyCode.Space, false);
