@@ -169,7 +169,7 @@ public class Scenes
                 damageCannon.damageBallPrefab.isDamage = true;
                 damageCannon.followPlayer = true;
                 damageCannon.timeToThrow = 1f;
-                damageCannon.throwIntensity = 0.7f;
+                damageCannon.throwIntensity = 1f;
                 break;
             case 6:
                 var enter = Element<EnterPortal>("EnterPortal", 0, 9.5f, 0.4f);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -59,19 +60,24 @@ public sealed class Play : IDisposable
     public string File(string name) => System.IO.File.ReadAllText(Path.Combine(data, name));
     public int Count(string printed) => Engine.log.Count(line => line == printed);
 
-    /// <summary>The first component of the type in the active scene, searched depth first.</summary>
-    public T Find<T>(string name = null) where T : Component => SceneManager.GetActiveScene().GetRootGameObjects()
-        .Select(root => Find<T>(root.transform, name)).FirstOrDefault(found => found != null);
-
-    static T Find<T>(Transform transform, string name) where T : Component
+    /// <summary>The components of the type in the active scene, depth first.</summary>
+    public List<T> All<T>() where T : Component
     {
-        T found = transform.gameObject.GetComponent<T>();
-        if (found != null && (name == null || found.name == name))
-            return found;
+        var found = new List<T>();
+        foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+            Collect(root.transform, found);
+        return found;
+    }
+
+    public T Find<T>() where T : Component => All<T>().FirstOrDefault();
+
+    static void Collect<T>(Transform transform, List<T> found) where T : Component
+    {
+        T component = transform.gameObject.GetComponent<T>();
+        if (component != null)
+            found.Add(component);
         for (int i = 0; i < transform.childCount; i++)
-            if ((found = Find<T>(transform.GetChild(i), name)) != null)
-                return found;
-        return null;
+            Collect(transform.GetChild(i), found);
     }
 
     /// <summary>Steps frames until the condition holds, for at most so many seconds.</summary>
