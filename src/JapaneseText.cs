@@ -14,10 +14,18 @@ public class JapaneseText : MonoBehaviour
 
     private MeshRenderer m_meshRenderer;
     private float m_offset;
+    private float m_savedTextHeight;
+    private Vector2 m_savedOffset;
 
     private void Start()
     {
         m_meshRenderer = GetComponent<MeshRenderer>();
+        if (m_meshRenderer != null)
+        {
+            // Saved so OnDisable can put them back.
+            m_savedTextHeight = m_meshRenderer.sharedMaterial.GetFloat("_TextHeight");
+            m_savedOffset = m_meshRenderer.sharedMaterial.GetTextureOffset("_MainTex");
+        }
     }
 
     // Update is called once per frame
@@ -42,14 +50,14 @@ public class JapaneseText : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes the current offset, so the shared material keeps the last scroll position.
+    /// Puts back the saved height and offset, because the shared material keeps the change.
     /// </summary>
     private void OnDisable()
     {
         if (m_meshRenderer != null)
         {
-            m_meshRenderer.sharedMaterial.SetFloat("_TextHeight", m_offset * differenceMultiplier);
-            m_meshRenderer.sharedMaterial.SetTextureOffset("_MainTex", new Vector2(0.0f, m_offset));
+            m_meshRenderer.sharedMaterial.SetFloat("_TextHeight", m_savedTextHeight);
+            m_meshRenderer.sharedMaterial.SetTextureOffset("_MainTex", m_savedOffset);
         }
     }
 }
