@@ -52,16 +52,9 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message;
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
-    public class Reward : EventArgs
-    {
-        public string Type;
-        public double Amount;
-    }
+    public class Reward : EventArgs { }
 
     /// <summary>What the banner, interstitial and rewarded video share: loading and its events.</summary>
     public abstract class AdmobAd
@@ -84,7 +77,7 @@ namespace GoogleMobileAds.Api
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     Engine.Print("ad: admob " + m_kind + " failed to load (no network)");
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
+                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
                     return;
                 }
                 m_loaded = true;
@@ -133,13 +126,13 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId) => LoadAd(request);
 
-        public void Show() => Present(() => OnAdRewarded?.Invoke(this, new Reward { Type = "continue", Amount = 1 }));
+        public void Show() => Present(() => OnAdRewarded?.Invoke(this, new Reward()));
     }
 }
 
 namespace GoogleMobileAds.Api.Mediation.Vungle
 {
-    public enum VungleConsent { ACCEPTED, DENIED }
+    public enum VungleConsent { ACCEPTED }
 
     public static class Vungle
     {
