@@ -45,7 +45,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void LogError(object message) => System.Console.Error.WriteLine(message);
+        public static void LogError(object message) => System.Console.Error.WriteLine("log error: " + message);
     }
 
     public class Camera : Behaviour
