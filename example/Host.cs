@@ -15,6 +15,9 @@ public class Host
 {
     public const int FramesPerSecond = 60;
 
+    /// <summary>The controller keeps its state private; the host reads it as the inspector would.</summary>
+    static readonly FieldInfo s_gameState = typeof(GameController).GetField("m_gameState", BindingFlags.NonPublic | BindingFlags.Instance);
+
     public readonly Scenes scenes;
     readonly TextWriter m_output;
     string m_lastChange;
@@ -116,7 +119,7 @@ public class Host
     }
 
     public string GameState => scenes.controller == null ? "-" : !scenes.controller.isActiveAndEnabled ? "Off"
-        : typeof(GameController).GetField("m_gameState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scenes.controller).ToString();
+        : s_gameState.GetValue(scenes.controller).ToString();
 
     /// <summary>The firework in the active scene, if there is one.</summary>
     public Firework Firework => SceneManager.GetActiveScene().GetRootGameObjects()
