@@ -118,8 +118,8 @@ public class Scenes
     }
 
     /// <summary>
-    /// A cannon below the sun spot and one kind of element, each on the path up to the sun or beside
-    /// it, so that holding the firework on the sun wins the level.
+    /// A cannon below the sun spot (on layout 12 above the sun, upside down) and one kind of element,
+    /// each on the path up to the sun or beside it, so that holding the firework on the sun wins the level.
     /// </summary>
     void BuildLevel(int layout)
     {
@@ -133,7 +133,7 @@ public class Scenes
         Make("CannonSprite", 0, 0, cannon.transform).AddComponent<SpriteRenderer>();
         Make("CannonParticles", 0, 0, cannon.transform).AddComponent<ParticleSystem>().GetComponent<ParticleSystemRenderer>().sharedMaterial = new Material();
         if (layout != 2 && layout != 3)
-            Element<Sun>("Sun", SunSpot.x, SunSpot.y, 1f);
+            Element<Sun>("Sun", SunSpot.x, layout == 12 ? 4 : SunSpot.y, 1f);
 
         switch (layout)
         {
@@ -209,10 +209,14 @@ public class Scenes
                 ufo.speed = 0.5f;
                 break;
             case 12:
+                // Upside down: the cannon hangs above the sun and fires down.
+                cannon.transform.localPosition = new Vector3(0, 9);
+                cannon.transform.rotation = Quaternion.AngleAxis(180f, Vector3.forward);
+                cannon.reverseScreen = true;
                 cannon.cannonRotating = true;
                 cannon.rotateType = Cannon.CannonRotateType.Sine;
-                cannon.startDegrees = -4f;
-                cannon.endDegrees = 4f;
+                cannon.startDegrees = 176f;
+                cannon.endDegrees = 184f;
                 cannon.timeToRotate = 1f;
                 break;
         }

@@ -142,10 +142,9 @@ public class Firework : GameElement {
     private void UpdatePosition() {
         Vector3 midPosition = transform.position;
         float distance = (midPosition - initialPosition).magnitude;
-        // The signed distance lets the rocket sink below its start; with reverseScreen the
-        // distance always stays positive.
-        if(!reverseScreen
-            && midPosition.y < initialPosition.y) {
+        // The signed distance lets the rocket sink below its start; with reverseScreen it
+        // rises above its start the same way.
+        if(reverseScreen ? midPosition.y > initialPosition.y : midPosition.y < initialPosition.y) {
             distance = -distance;
         }
 

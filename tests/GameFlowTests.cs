@@ -80,6 +80,25 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void OnTheReversedLevelHoldingSinksOntoTheSunAndLettingGoRisesPastTheCannon()
+    {
+        using var play = Play.Started(12);
+        play.Do(Play.Hover);
+        Firework firework = play.Firework;
+        play.Until(() => play.Count("sound: explode (volume 0.26)") == 1);
+        Assert.InRange(firework.transform.position.y, -2f, 0f);
+        Assert.Equal("1", play.Score);
+        play.Until(() => play.Level == "GameScene");
+        play.Until(() => play.Level == "Level12");
+        play.Do("wait 0.6\nhold 0.1\nwait 2");
+        firework = play.Firework;
+        Assert.True(firework.transform.position.y > 6f);
+        play.Until(() => firework.elementState != GameElement.GameElementStates.Active);
+        Assert.Equal(1f, Firework.chargedPercentage, 0.01f);
+        Assert.Equal(1, play.Count("sound: explode (volume 0.26)"));
+    }
+
+    [Fact]
     public void DeathWithNoRewardedAdEndsTheGameSavingBestScoreAndGamesPlayed()
     {
         using var play = new Play();

@@ -100,12 +100,12 @@ public class LooksTests
         using (var play = Play.Started(12))
         {
             Transform cannon = play.Find<Cannon>().transform;
-            float Angle() => Mathf.Repeat(cannon.eulerAngles.z + 180, 360) - 180;
+            float Angle() => Mathf.Repeat(cannon.eulerAngles.z, 360);
             var angles = new List<float>();
             for (int frame = 0; frame < 180; frame++, play.host.Step())
                 angles.Add(Angle());
-            Assert.Equal(-4f, angles.Min(), 2);
-            Assert.Equal(4f, angles.Max(), 2);
+            Assert.Equal(176f, angles.Min(), 2);
+            Assert.Equal(184f, angles.Max(), 2);
             play.Do("hold 0.1");
             float fired = Angle();
             play.Do("wait 1");

@@ -90,14 +90,16 @@ public sealed class Play : IDisposable
 
     /// <summary>
     /// Fires, then holds the firework at a height as a watching player would: holding while it is
-    /// below, letting go while above, until the condition holds.
+    /// below, letting go while above, until the condition holds. A reversed level is the screen
+    /// upside down, so there the height is mirrored too.
     /// </summary>
     public void HoverUntil(Func<bool> condition, float height = 1f, float seconds = 30)
     {
         Until(() =>
         {
             Firework firework = Firework;
-            Engine.SetKey(KeyCode.Space, firework == null || firework.transform.position.y + 0.3f * firework.GetComponent<Rigidbody2D>().velocity.y < height);
+            float ahead = firework == null ? 0 : firework.transform.position.y + 0.3f * firework.GetComponent<Rigidbody2D>().velocity.y;
+            Engine.SetKey(KeyCode.Space, firework == null || (firework.reverseScreen ? ahead > -height : ahead < height));
             return condition();
         }, seconds);
         Engine.SetKey(KeyCode.Space, false);
