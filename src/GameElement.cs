@@ -383,7 +383,7 @@ public class GameElement : MonoBehaviour
                                  // firework. Without it the firework dies.
                                  if (gameController.ActiveBonus(GameController.GameBonuses.Immunity))
                                  {
-                                     Physics2D.IgnoreCollision(contactColliders[i], otherFwk.collider2D);
+                                     Physics2D.IgnoreCollision(collider2D, otherFwk.collider2D);
                                      Die();
                                      if (SFXController.GetInstance() != null)
                                      {

@@ -122,6 +122,9 @@ public class ElementTests
         Assert.Equal(1, play.Count("sound: bonus (volume 1.00)"));
         Assert.Equal(States.Dying, hazard.elementState);
         Assert.Equal(States.Active, play.Firework.elementState);
+        var contacts = new Collider2D[10];
+        hazard.GetComponent<Collider2D>().GetContacts(contacts);
+        Assert.DoesNotContain(play.Firework.GetComponent<Collider2D>(), contacts);
         Assert.True(play.Controller.ActiveBonus(GameController.GameBonuses.Immunity));
         play.Do("wait 1");
         Assert.False(play.Controller.ActiveBonus(GameController.GameBonuses.Immunity));
