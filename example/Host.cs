@@ -125,7 +125,7 @@ public class Host
     public Firework Firework => SceneManager.GetActiveScene().GetRootGameObjects()
         .Select(g => g.GetComponent<Firework>()).LastOrDefault(f => f != null);
 
-    /// <summary>Level scene, game state, canvases on screen, score, best score, firework and charge.</summary>
+    /// <summary>Level scene, game state, canvases on screen, score, best score, firework, charge and smiley alpha.</summary>
     public string Status()
     {
         string time = (Engine.frame / (float)FramesPerSecond).ToString("0.00", CultureInfo.InvariantCulture);
@@ -134,8 +134,8 @@ public class Host
             return $"t={time} {scene} alpha={scenes.warningText?.color.a.ToString("0.00", CultureInfo.InvariantCulture)}";
         string canvases = string.Join(",", scenes.canvases.Where(c => c.Value.gameObject.activeInHierarchy).Select(c => c.Key));
         Firework firework = Firework;
-        return string.Format(CultureInfo.InvariantCulture, "t={0} {1} {2} [{3}] score={4} best={5} firework={6} charge={7:0.00}",
+        return string.Format(CultureInfo.InvariantCulture, "t={0} {1} {2} [{3}] score={4} best={5} firework={6} charge={7:0.00} smiley={8:0.00}",
             time, scene, GameState, canvases, scenes.controller.scoreText.text, scenes.controller.highscoreText.text,
-            firework == null ? "-" : ((Vector2)firework.transform.position).ToString(), Firework.chargedPercentage);
+            firework == null ? "-" : ((Vector2)firework.transform.position).ToString(), Firework.chargedPercentage, scenes.smiley.color.a);
     }
 }

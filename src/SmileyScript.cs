@@ -3,7 +3,7 @@ using UnityEngine;
 [RequireComponent(typeof(SpriteRenderer))]
 public class SmileyScript : MonoBehaviour 
 {
-	public const float SMILEY_DISAPPEAR_MULTIPLIER = 0.01f;
+	public const float SMILEY_DISAPPEAR_MULTIPLIER = 1f;
 
 	public GameController gameController;
 
@@ -35,8 +35,8 @@ public class SmileyScript : MonoBehaviour
 			{
 				if (newColor.a > 0) 
 				{
-					// Fades by 0.01 per second, so a fully opaque face takes 100 seconds to
-					// vanish.
+					// Fades by 1 per second, so a fully opaque face vanishes in about a
+					// second.
 					newColor.a -= SMILEY_DISAPPEAR_MULTIPLIER * Time.deltaTime;
 				}
 

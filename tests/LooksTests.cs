@@ -34,10 +34,12 @@ public class LooksTests
         SpriteRenderer smiley = play.host.scenes.smiley;
         play.HoverUntil(() => Firework.chargedPercentage >= 0.5f);
         Assert.Equal(Firework.chargedPercentage, smiley.color.a, 0.01f);
-        play.Win();
+        play.HoverUntil(() => !GameElement.gotFireworkInGame);
         float alpha = smiley.color.a;
-        play.Do("wait 2");
-        Assert.Equal(alpha - 0.02f, smiley.color.a, 0.001f);
+        play.Do("wait 0.5");
+        Assert.Equal(alpha - 0.5f, smiley.color.a, 0.02f);
+        play.Do("wait 0.6");
+        Assert.Equal(0f, smiley.color.a);
     }
 
     [Fact]
