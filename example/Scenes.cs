@@ -17,7 +17,7 @@ public class Scenes
     public const int LevelCount = 60;
     public const int Layouts = 12;
 
-    /// <summary>Where every level's sun, or what becomes the sun, stands: above the cannon.</summary>
+    /// <summary>Where the sun, or what becomes the sun, stands above the cannon (layout 12 has it below).</summary>
     public static readonly Vector3 SunSpot = new Vector3(0, 6);
 
     public readonly Dictionary<string, Button> buttons = new Dictionary<string, Button>();

@@ -88,9 +88,8 @@ public class GameFlowTests
         play.Until(() => play.Count("sound: explode (volume 0.26)") == 1);
         Assert.InRange(firework.transform.position.y, -2f, 0f);
         Assert.Equal("1", play.Score);
-        play.Until(() => play.Level == "GameScene");
-        play.Until(() => play.Level == "Level12");
-        play.Do("wait 0.6\nhold 0.1\nwait 2");
+        play.Win();
+        play.Do("hold 0.1\nwait 2");
         firework = play.Firework;
         Assert.True(firework.transform.position.y > 6f);
         play.Until(() => firework.elementState != GameElement.GameElementStates.Active);
