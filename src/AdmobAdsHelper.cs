@@ -122,6 +122,7 @@ public class AdmobAdsHelper : AdHelper
         {
             m_succesFunc.Invoke();
         }
+        m_failedFunc = null;
     }
 
     private void M_rewardBasedVideo_OnAdClosed(object sender, EventArgs e)
@@ -130,6 +131,7 @@ public class AdmobAdsHelper : AdHelper
         {
             m_failedFunc.Invoke();
         }
+        m_failedFunc = null;
         m_loadRewardedTask = true;
     }
 

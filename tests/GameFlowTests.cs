@@ -133,6 +133,23 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void AWatchedRewardedVideoCallsBackOnlyItsSuccessEvenWhenTheNextOneFailsToLoad()
+    {
+        using var play = Play.Started();
+        var admob = new AdmobAdsHelper();
+        admob.InitializeAdService();
+        play.Do("wait 0.1");
+        int watched = 0, failed = 0;
+        admob.ShowRewardedAd(() => watched++, () => failed++);
+        play.host.Step();
+        admob.UpdateAds();
+        Application.internetReachability = NetworkReachability.NotReachable;
+        play.host.Step();
+        Assert.Equal(1, play.Count("ad: admob rewarded video failed to load (no network)"));
+        Assert.Equal((1, 0), (watched, failed));
+    }
+
+    [Fact]
     public void ContinueCountdownEndsTheGameAfterFiveSecondsOrTwoAfterNoThanks()
     {
         using var play = Play.Started();
