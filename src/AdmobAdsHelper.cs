@@ -67,6 +67,10 @@ public class AdmobAdsHelper : AdHelper
 #else
         string adUnitId = "unexpected_platform";
 #endif
+        if (m_bannerView != null)
+        {
+            m_bannerView.Destroy();
+        }
         // Create a 320x50 banner at the bottom of the screen.
         m_bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
 
@@ -88,6 +92,10 @@ public class AdmobAdsHelper : AdHelper
         string adUnitId = "unexpected_platform";
 #endif
 
+        if (m_interstitialAd != null)
+        {
+            m_interstitialAd.Destroy();
+        }
         // Initialize an InterstitialAd.
         m_interstitialAd = new InterstitialAd(adUnitId);
 

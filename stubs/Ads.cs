@@ -86,6 +86,16 @@ namespace GoogleMobileAds.Api
             });
         }
 
+        /// <summary>Releases the ad: it is no longer loaded and raises no more events.</summary>
+        public void Destroy()
+        {
+            m_loaded = false;
+            OnAdLoaded = null;
+            OnAdFailedToLoad = null;
+            OnAdClosed = null;
+            Engine.Print("ad: admob " + m_kind + " destroyed");
+        }
+
         /// <summary>Shows a loaded ad, which is used up, then raises its end on a later frame.</summary>
         protected void Present(Action watched)
         {
