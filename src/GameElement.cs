@@ -265,12 +265,15 @@ public class GameElement : MonoBehaviour
      }
 
     /// <summary>
-    /// Shifts y down by the camera's orthographic size. With size 5, y 3 becomes -2. gameCamera
-    /// must be set.
+    /// Shifts y down by the camera's orthographic size. With size 5, y 3 becomes -2. With no
+    /// gameCamera the point is kept as it is.
     /// </summary>
     protected Vector3 TranslatePointToCamera(Vector3 point)
      {
-         point.y -= gameCamera.orthographicSize;
+         if (gameCamera != null)
+         {
+             point.y -= gameCamera.orthographicSize;
+         }
          return point;
      }
 

@@ -36,6 +36,16 @@ public class ElementTests
     }
 
     [Fact]
+    public void AnElementLoadedWithNoCameraStaysWhereItWasPlaced()
+    {
+        using var play = Play.Started();
+        Sun sun = new GameObject("Sun").AddComponent<Sun>();
+        sun.transform.position = new Vector3(0, 3);
+        sun.OnElementSceneLoaded();
+        Assert.Equal(new Vector3(0, 3), sun.transform.position);
+    }
+
+    [Fact]
     public void LaserKillsOnlyWhileActiveAndTheEndlessOneAlways()
     {
         using var play = Play.Started(4);
