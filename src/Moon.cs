@@ -58,7 +58,6 @@ public class Moon : GameElement
 							t.rotationRadiusX = moonProps [iteration + 1].rotationRadiusX;
 							t.rotationRadiusY = moonProps [iteration + 1].rotationRadiusY;
 							t.rotationTime = moonProps [iteration + 1].rotationTime;
-							transform.rotation = Quaternion.Euler(0, 0, Random.Range(-45f, 45f));
 							t.transform.rotation = Quaternion.Euler(0, 0, Random.Range(-45f, 45f));
 
 							return 0;
