@@ -47,7 +47,7 @@ public class Cannon : GameElement
     {
         // Stop swinging, so the barrel holds the angle the firework leaves at.
         cannonRotating = false;
-        m_activeFirework = (gameController.InstantiateNewGameElement(fireworkPrefab) as GameElement).gameObject.GetComponent<Firework>();
+        m_activeFirework = gameController.InstantiateNewGameElement(fireworkPrefab).gameObject.GetComponent<Firework>();
         if(m_activeFirework != null)
         {
             m_activeFirework.initialPosition = transform.position;
@@ -119,8 +119,7 @@ public class Cannon : GameElement
             if (sprite != null) {
                 SpriteIndex = i;
             }
-            GameObject element2 = transform.GetChild(i).gameObject;
-            ParticleSystem particle = element2.GetComponent<ParticleSystem>();
+            ParticleSystem particle = element.GetComponent<ParticleSystem>();
             if (particle != null)
             {
                 ParticleIndex = i;

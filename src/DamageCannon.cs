@@ -20,7 +20,7 @@ public class DamageCannon : GameElement
     {
         if(damageBallPrefab != null)
         {
-            DamageBall damageBall = (gameController.InstantiateNewGameElement(damageBallPrefab) as GameElement).gameObject.GetComponent<DamageBall>();
+            DamageBall damageBall = gameController.InstantiateNewGameElement(damageBallPrefab).gameObject.GetComponent<DamageBall>();
             if(damageBall != null)
             {
                 damageBall.transform.position = transform.position;

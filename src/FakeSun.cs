@@ -18,7 +18,7 @@ public class FakeSun : GameElement
         // the sun is made.
         if(elementState != GameElementStates.Dying && elementState != GameElementStates.Dead && sunPrefab != null)
         {
-            Sun sunInstance = (gameController.InstantiateNewGameElement(sunPrefab) as GameElement).gameObject.GetComponent<Sun>();
+            Sun sunInstance = gameController.InstantiateNewGameElement(sunPrefab).gameObject.GetComponent<Sun>();
             sunInstance.transform.position = sunPosition;
             sunInstance.transform.rotation = transform.rotation;
 

@@ -98,7 +98,7 @@ public class Firework : GameElement {
     public static float chargedPercentage;
 
     public float GetFireworkVolume() {
-        float volume = ((float) gameController.GetScore()) / ((float) (gameController.levelCount - 1));
+        float volume = (float) gameController.GetScore() / (gameController.levelCount - 1);
         volume = Mathf.Min(volume, 1);
 
         return volume;
@@ -206,7 +206,7 @@ public class Firework : GameElement {
 
     private void Explode() {
         m_accumulatedTimeToScale = 0f;
-        float volume = ((float) gameController.GetScore()) / ((float) (gameController.levelCount - 1));
+        float volume = (float) gameController.GetScore() / (gameController.levelCount - 1);
         volume = Mathf.Min(volume, 1);
 
         var mainModule = m_explosionParticles.main;
@@ -285,10 +285,8 @@ public class Firework : GameElement {
         if(individualSpeed <= speedMin) {
             individualSpeed = speedMin;
         }
-        float radiansDegrees = Mathf.Rad2Deg;
-        float correctionFactor = ((1.5708f) - 1.5708f);
         float correctedSpeed = individualSpeed * Mathf.PI / 2f - Mathf.PI / 2f;
-        float degreeAngle = radiansDegrees * (correctedSpeed - correctionFactor);
+        float degreeAngle = Mathf.Rad2Deg * correctedSpeed;
         transform.rotation = Quaternion.Euler(0f, 0f, initialRotation + degreeAngle);
     }
 
@@ -333,7 +331,7 @@ public class Firework : GameElement {
         if(gameController != null) {
             float score = gameController.GetScore();
             score--;
-            float percentage = ((float) score) / (((float) (gameController.levelCount - 1)));
+            float percentage = score / (gameController.levelCount - 1);
             percentage = Mathf.Min(percentage, 1f);
             // Score 0 gives a negative percentage, which Mathf.Lerp clamps to 0, so the multiplier
             // never drops below 10.

@@ -525,15 +525,14 @@ public class GameElement : MonoBehaviour
                  }
 
                 var size = spriteRenderer.sprite.rect.size;
-                 var size01 = size / spriteRenderer.sprite.pixelsPerUnit;
-                 Vector3 size0 = size01;
-                 size0.x *= transform.lossyScale.x;
-                 size0.y *= transform.lossyScale.y;
+                 Vector3 worldSize = size / spriteRenderer.sprite.pixelsPerUnit;
+                 worldSize.x *= transform.lossyScale.x;
+                 worldSize.y *= transform.lossyScale.y;
                  
                  var main = ps.main;
                  main.startSize3D = true;
-                 main.startSizeX = size0.x;
-                 main.startSizeY = size0.y;
+                 main.startSizeX = worldSize.x;
+                 main.startSizeY = worldSize.y;
                  var rot = main.startRotation;
                  rot.constant = transform.rotation.eulerAngles.z * -1 * Mathf.Deg2Rad;
                  main.startRotation = rot;

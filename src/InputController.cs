@@ -13,15 +13,13 @@ public class InputController : MonoBehaviour
         bool isEditorInput = Input.GetKey(KeyCode.UpArrow) || Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.Return)
                              || Input.GetKey(KeyCode.KeypadEnter) || Input.GetKey(KeyCode.Keypad8) || Input.GetKey(KeyCode.Plus) || Input.GetKey(KeyCode.KeypadPlus)
                              || Input.GetKey(KeyCode.PageUp);
-        bool isAvailableInput = isEditorInput;
 
-        return isAvailableInput;
+        return isEditorInput;
     }
 
     public bool GetBackButtonDown()
     {
-        bool isAvailableInput = Input.GetKeyDown(KeyCode.Escape);
-        return isAvailableInput;
+        return Input.GetKeyDown(KeyCode.Escape);
     }
 
     /// <summary>
