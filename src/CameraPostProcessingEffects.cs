@@ -19,10 +19,10 @@ public class CameraPostProcessingEffects : MonoBehaviour {
     public const float POST_PROCESSING_TEMPERATURE_MULTIP = 40.0f;
 
     void Start () {
-		PostProcessingBehaviour component = GetComponent<PostProcessingBehaviour>();
-		if (component != null)
+		PostProcessingBehaviour postProcessingBehaviour = GetComponent<PostProcessingBehaviour>();
+		if (postProcessingBehaviour != null)
 		{
-			postProcessingProfile = component.profile;
+			postProcessingProfile = postProcessingBehaviour.profile;
 		}
     }
 
@@ -109,8 +109,8 @@ public class CameraPostProcessingEffects : MonoBehaviour {
             colorGrading.basic.hueShift = hueShift;
 
             // Exposure falls from 5 at the start of the explosion to 0 at its end.
-            float PosExposure = 1f - percentage;
-            colorGrading.basic.postExposure = PosExposure * 5.0f;
+            float postExposure = 1f - percentage;
+            colorGrading.basic.postExposure = postExposure * 5.0f;
 
             // The triangle ramp peaks at 0.5, so saturation goes 1.2 → 2.0 → 1.2. For example,
             // 0.25 gives 1.6.

@@ -512,16 +512,16 @@ public class GameController : MonoBehaviour {
 	}	
 
 	public void OnNewGameElement(GameElement gameElement) {
-		Firework frework = gameElement.gameObject.GetComponent<Firework>();
+		Firework firework = gameElement.gameObject.GetComponent<Firework>();
 
 		gameElement.gameCamera        = sceneCamera;
 		gameElement.inputController   = inputController;
 		gameElement.gameController    = this;
 
-		if(frework != null) {
+		if(firework != null) {
 			// If more than one Firework exists, the one initialised last becomes the main
 			// firework.
-			m_mainFirework = frework;
+			m_mainFirework = firework;
 			GameElement.gotFireworkInGame = true;
 		}
 		gameElement.OnElementSceneLoaded();

@@ -10,13 +10,13 @@ public class PortalRotate : MonoBehaviour
 	void Update () 
 	{
 		// Turns at 50 degrees per second. Enter and exit portals spin in opposite directions.
-		float multiplayer = 1.0f;
+		float multiplier = 1.0f;
 
 		if (!isEnterPortal) 
 		{
-			multiplayer = -1.0f;
+			multiplier = -1.0f;
 		}
 
-		transform.Rotate (0.0f, 0.0f, Time.deltaTime * PORTAL_ROTATE_SPEED * multiplayer);
+		transform.Rotate (0.0f, 0.0f, Time.deltaTime * PORTAL_ROTATE_SPEED * multiplier);
 	}
 }
