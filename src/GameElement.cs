@@ -204,7 +204,7 @@ public class GameElement : MonoBehaviour
                      transform.localPosition = m_midPoint + m_direction * (accumulatedMovementTime / timeToMove) * m_directionLength;
                      break;
                  case ElementMovementType.Sine:
-                     transform.localPosition = m_midPoint + m_direction * (Mathf.Sin(accumulatedMovementTime / timeToMove * 3.1415927f)) * m_directionLength / 2.0f;
+                     transform.localPosition = m_midPoint + m_direction * (Mathf.Sin(accumulatedMovementTime / timeToMove * Mathf.PI)) * m_directionLength / 2.0f;
                      break;
              }
          }
@@ -233,7 +233,7 @@ public class GameElement : MonoBehaviour
             // ±rotationTime.
             float time = accumulatedRotationTime / rotationTime;
 
-             transform.Translate(new Vector3(Mathf.Cos(time * 3.1415927f * 2) * rotationRadiusX, Mathf.Sin(time * 3.1415927f * 2) * rotationRadiusY, 0.0f));
+             transform.Translate(new Vector3(Mathf.Cos(time * Mathf.PI * 2) * rotationRadiusX, Mathf.Sin(time * Mathf.PI * 2) * rotationRadiusY, 0.0f));
 
              if (accumulatedRotationTime >= rotationTime)
              {
