@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using States = GameElement.GameElementStates;
 
-/// <summary>Job 11: each element kind in its example level, met on the hover path or by straying.</summary>
+/// <summary>Each element kind in its example level, met on the hover path or by straying.</summary>
 public class ElementTests
 {
     [Fact]

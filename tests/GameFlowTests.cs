@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 10 and 13 of the game flow, played from the example's start.</summary>
+/// <summary>The game flow, played from the example's start.</summary>
 public class GameFlowTests
 {
     const string Sink = "hold 0.1\nwait 6";

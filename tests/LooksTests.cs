@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 12: hints and looks.</summary>
+/// <summary>Hints and looks.</summary>
 public class LooksTests
 {
     [Fact]
