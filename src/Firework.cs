@@ -206,8 +206,7 @@ public class Firework : GameElement {
 
     private void Explode() {
         m_accumulatedTimeToScale = 0f;
-        float volume = (float) gameController.GetScore() / (gameController.levelCount - 1);
-        volume = Mathf.Min(volume, 1);
+        float volume = GetFireworkVolume();
 
         var mainModule = m_explosionParticles.main;
         mainModule.duration = Mathf.Lerp(MIN_PARTICLES_DURATION, MAX_PARTICLES_DURATION, volume);
